@@ -741,7 +741,7 @@ namespace AutomationBrowser
 		{
 			switch (e.Event)
 			{
-				case MicroBrowser.MicroBrowserEventArgs.LoadUrl:
+				case MicroBrowser.UPD_URLJUMP:
 					{
 						string newUrl = e.Message;
 						if (!Uri.IsWellFormedUriString(newUrl, UriKind.Absolute))
@@ -762,7 +762,7 @@ namespace AutomationBrowser
 						}
 						break;
 					}
-				case MicroBrowser.MicroBrowserEventArgs.section_Touch_Event_Queue:
+				case MicroBrowser.UPD_VIEWJUMP:
 					System.Console.WriteLine("MB TEQ: " + e.Message);
 					break;
 			}

@@ -25,7 +25,6 @@ namespace AutomationBrowser
             {
                 // ResponseUri stays at its previous value when no response comes back.
                 this.ResponseUri = response.ResponseUri;
-                this._IsMutuallyAuthenticated = response.IsMutuallyAuthenticated;
             }
 
             return response;
@@ -41,7 +40,6 @@ namespace AutomationBrowser
                 if (response != null)
                 {
                     this.ResponseUri = response.ResponseUri;
-                    this._IsMutuallyAuthenticated = response.IsMutuallyAuthenticated;
                 }
                 return response;
             }

@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using CefSharp;
+using CefSharp.WinForms;
+using Xunit;
+
+// The program's windows share one display and one set of settings: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AutomationBrowser.Tests
+{
+    /// <summary>
+    /// Points the app-data folder and the settings at a folder of this test run's own.
+    /// </summary>
+    static class Sandbox
+    {
+        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "AutomationBrowser.Tests." + Process.GetCurrentProcess().Id);
+
+        static Sandbox()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "data"));
+        }
+
+        /// <summary>Runs the static constructor, before anything reads a folder or a setting.</summary>
+        public static void Enter()
+        {
+        }
+
+        public static string AppDataFile(string fileName)
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ValtaVo\\AutomationBrowser", fileName);
+        }
+
+        /// <summary>Runs the window's messages until the condition holds; false after 10 s.</summary>
+        public static bool PumpUntil(Func<bool> condition)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (sw.ElapsedMilliseconds > 10000)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public static void Pump(int ms)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            PumpUntil(() => sw.ElapsedMilliseconds >= ms);
+        }
+    }
+
+    /// <summary>
+    /// The main window behind the licence check: MainForm is created, and given what MainForm_Load
+    /// creates before the check (the MicroBrowser, the Chromium view, the request handler), but
+    /// MainForm_Load itself, and so the check, never runs.
+    /// </summary>
+    sealed class BehindTheGate : IDisposable
+    {
+        public readonly MainForm Form;
+        public readonly MicroBrowser MicroBrowser;
+        public readonly ChromiumWebBrowser ChromeBrowser;
+
+        public BehindTheGate()
+        {
+            Sandbox.Enter();
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            Form = new MainForm();
+            Form.Load -= Handler<EventHandler>("MainForm_Load");
+
+            MicroBrowser = new MicroBrowser { HandleKey = false };
+            MicroBrowser.MyEvent += Handler<MicroBrowser.MicroBrowserEventHandler>("MicroBrowser_OnEvent");
+
+            Cef.Initialize(new CefSettings { IgnoreCertificateErrors = true });
+            ChromeBrowser = new ChromiumWebBrowser("");
+            ChromeBrowser.KeyboardHandler = Form;
+            ChromeBrowser.LoadError += Handler<EventHandler<LoadErrorEventArgs>>("ChromeBrowser_LoadError");
+            ChromeBrowser.LoadingStateChanged += Handler<EventHandler<LoadingStateChangedEventArgs>>("OnBrowserLoadingStateChanged");
+            ChromeBrowser.PreviewKeyDown += Handler<PreviewKeyDownEventHandler>("ChromeBrowser_PreviewKeyDown");
+            MyRequestHandler requestHandler = new MyRequestHandler();
+            ChromeBrowser.RequestHandler = requestHandler;
+
+            Set("microBrowser", MicroBrowser);
+            Set("chromeBrowser", ChromeBrowser);
+            Set("requestHandler", requestHandler);
+            typeof(MainForm).GetProperty("Browser").SetValue(Form, ChromeBrowser);
+            Form.Show();
+        }
+
+        public T Get<T>(string field)
+        {
+            return (T)typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+        }
+
+        public void Set(string field, object value)
+        {
+            typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Form, value);
+        }
+
+        /// <summary>Calls one of MainForm's own methods, such as a handler.</summary>
+        public object Call(string method, params object[] args)
+        {
+            try
+            {
+                return typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(Form, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        public string Status
+        {
+            get { return Get<Label>("labelStatus").Text; }
+        }
+
+        /// <summary>Types the URL and presses Connect, then waits until the status line has no "Loading".</summary>
+        public void Connect(string url)
+        {
+            Get<TextBox>("txtUrl").Text = url;
+            Call("btnConnect_Click", this, EventArgs.Empty);
+            Assert.True(Sandbox.PumpUntil(() => Status != Strings.Loading), "still loading " + url);
+        }
+
+        private T Handler<T>(string method) where T : class
+        {
+            return Delegate.CreateDelegate(typeof(T), Form, method) as T;
+        }
+
+        public void Dispose()
+        {
+            Set("Modified", false);
+            Form.Close();
+            Form.Dispose();
+            Sandbox.Pump(50);
+        }
+    }
+
+    /// <summary>
+    /// An HTTP server on 127.0.0.1 that answers each request through the test's handler and keeps
+    /// what came in.
+    /// </summary>
+    sealed class LoopbackServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        public readonly string Url;
+        public readonly ConcurrentQueue<HttpListenerRequest> Requests = new ConcurrentQueue<HttpListenerRequest>();
+
+        public LoopbackServer(Action<HttpListenerContext> handler)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    try
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        Requests.Enqueue(context.Request);
+                        handler(context);
+                        context.Response.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public static void Reply(HttpListenerContext context, int status, string body, params string[] headers)
+        {
+            context.Response.StatusCode = status;
+            for (int i = 0; i + 1 < headers.Length; i += 2)
+                context.Response.AddHeader(headers[i], headers[i + 1]);
+            byte[] bytes = Encoding.UTF8.GetBytes(body);
+            context.Response.ContentType = "text/html; charset=utf-8";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+    }
+}
