@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -113,7 +114,8 @@ namespace AutomationBrowser.Tests
         {
             try
             {
-                return typeof(MainForm).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(Form, args);
+                return typeof(MainForm).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                    .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(Form, args);
             }
             catch (TargetInvocationException e)
             {

@@ -1,0 +1,152 @@
+using System;
+using System.Windows.Forms;
+using AutomationBrowser.Properties;
+using Xunit;
+
+namespace AutomationBrowser.Tests
+{
+    public class MainFormTests
+    {
+        private const string AppletPage = "<html><body><applet code=\"imaster.class\" width=\"640\"></applet></body></html>";
+
+        private static void Add(BehindTheGate gate, string name, string url)
+        {
+            gate.Get<TextBox>("txtName").Text = name;
+            gate.Get<TextBox>("txtUrl").Text = url;
+            gate.Call("btnAdd_Click", gate.Form, EventArgs.Empty);
+        }
+
+        private static LoopbackServer PlcServer()
+        {
+            return new LoopbackServer(c =>
+            {
+                if (c.Request.RawUrl == "/applet")
+                    LoopbackServer.Reply(c, 200, AppletPage);
+                else if (c.Request.RawUrl == "/start")
+                    LoopbackServer.Reply(c, 200, "<html><head><meta http-equiv=\"refresh\" content=\"0; url=/applet\"></head></html>");
+                else
+                    LoopbackServer.Reply(c, 200, "<html><body>PLC</body></html>");
+            });
+        }
+
+        [Fact]
+        public void StationListAddsRenamesAndMovesStations()
+        {
+            using (BehindTheGate gate = new BehindTheGate())
+            {
+                ListView listView = gate.Get<ListView>("listView");
+                Add(gate, "PLC 1", "http://127.0.0.1/1");
+                Add(gate, "", "http://127.0.0.1/empty");
+                Add(gate, "PLC 2", "http://127.0.0.1/2");
+                Assert.Equal(2, listView.Items.Count);
+                Assert.True(gate.Get<bool>("Modified"));
+
+                listView.Items[1].Selected = true;
+                gate.Call("listView_KeyDown", listView, new KeyEventArgs(Keys.Control | Keys.Up));
+                Assert.Equal("PLC 2", listView.Items[0].Text);
+
+                gate.Call("ListView_AfterLabelEdit", listView, new LabelEditEventArgs(0, "Press"));
+                Assert.Equal("Press", ((Station)listView.Items[0].Tag).Name);
+            }
+        }
+
+        [Fact]
+        public void SaveWritesTheListAndClosingStoresTheWindow()
+        {
+            using (BehindTheGate gate = new BehindTheGate())
+            {
+                Add(gate, "PLC <1>", "http://127.0.0.1/1");
+                gate.Call("saveToolStripMenuItem_Click", gate.Form, EventArgs.Empty);
+                Assert.False(gate.Get<bool>("Modified"));
+
+                ListView loaded = new ListView();
+                Assert.Equal(1, Station.LoadStations(Sandbox.AppDataFile("MB_STATION.xml"), loaded));
+                Assert.Equal("PLC <1>", loaded.Items[0].Text);
+
+                gate.Form.Size = new System.Drawing.Size(900, 640);
+                gate.Call("MainForm_FormClosing", gate.Form, new FormClosingEventArgs(CloseReason.UserClosing, false));
+                Settings.Default.Reload();
+                Assert.Equal(gate.Form.Size, Settings.Default.Size);
+                Assert.Equal(gate.Get<SplitContainer>("splitContainer1").SplitterDistance, Settings.Default.SplitterDistance);
+            }
+        }
+
+        [Fact]
+        public void ConnectShowsAppletPagesInTheMicroBrowserAndOthersInChromium()
+        {
+            using (LoopbackServer server = PlcServer())
+            using (BehindTheGate gate = new BehindTheGate())
+            {
+                Panel panelBrowser = gate.Get<Panel>("panelBrowser");
+                gate.Connect(server.Url + "start");
+                Assert.Same(gate.MicroBrowser, panelBrowser.Controls[0]);
+                Assert.Equal(server.Url + "applet", gate.MicroBrowser.sHref);
+
+                gate.Connect(server.Url + "plain");
+                Assert.Same(gate.ChromeBrowser, panelBrowser.Controls[0]);
+                Assert.Equal("", gate.Status);
+            }
+        }
+
+        [Fact]
+        public void ConnectToARefusedAddressShowsTheError()
+        {
+            using (LoopbackServer server = PlcServer())
+            using (BehindTheGate gate = new BehindTheGate())
+            {
+                string url = server.Url;
+                server.Dispose();
+                gate.Connect(url);
+                Assert.StartsWith(Strings.ErrorIs, gate.Status);
+            }
+        }
+
+        [Fact]
+        public void StartModeButtonCyclesAndForcesTheView()
+        {
+            using (LoopbackServer server = PlcServer())
+            using (BehindTheGate gate = new BehindTheGate())
+            {
+                ListView listView = gate.Get<ListView>("listView");
+                Button btnAutoMB = gate.Get<Button>("btnAutoMB");
+                Add(gate, "PLC", server.Url + "applet");
+                listView.Items[0].Selected = true;
+                gate.Call("listView_SelectedIndexChanged", listView, EventArgs.Empty);
+
+                gate.Call("btnAutoMB_Click", btnAutoMB, EventArgs.Empty);
+                Assert.Equal("HTML 5", btnAutoMB.Text);
+                Assert.Equal(Station.StartMode.FORCE_HTML5, ((Station)listView.Items[0].Tag).Start_mode);
+                gate.Connect(server.Url + "applet");
+                Assert.Same(gate.ChromeBrowser, gate.Get<Panel>("panelBrowser").Controls[0]);
+
+                gate.Call("btnAutoMB_Click", btnAutoMB, EventArgs.Empty);
+                Assert.Equal("MicroBrowser", btnAutoMB.Text);
+                gate.Call("btnAutoMB_Click", btnAutoMB, EventArgs.Empty);
+                Assert.Equal("Auto", btnAutoMB.Text);
+                Assert.Equal(Station.StartMode.AUTO_DETECT, ((Station)listView.Items[0].Tag).Start_mode);
+            }
+        }
+
+        [Fact]
+        public void AutoStartAndAutoScaleAreStoredInSettings()
+        {
+            using (BehindTheGate gate = new BehindTheGate())
+            {
+                gate.Get<TextBox>("txtName").Text = "Line 3";
+                gate.Get<TextBox>("txtUrl").Text = "http://127.0.0.1/line3";
+                CheckBox cbAutoStart = gate.Get<CheckBox>("cbAutoStart");
+                cbAutoStart.Checked = true;
+                gate.Call("cbAutoStart_CheckedChanged", cbAutoStart, EventArgs.Empty);
+                Assert.True(Settings.Default.AutoStart);
+                Assert.Equal("Line 3", Settings.Default.StationName);
+                Assert.Equal("http://127.0.0.1/line3", Settings.Default.StationURL);
+
+                CheckBox cbAutoScale = gate.Get<CheckBox>("cbAutoScale");
+                cbAutoScale.Checked = true;
+                gate.Call("cbAutoScale_CheckedChanged", cbAutoScale, EventArgs.Empty);
+                Assert.Equal(1, Settings.Default.AutoScale);
+                Assert.Equal(MicroBrowser.AutoScaleMode.SCALE_RATIO, gate.MicroBrowser.autoScaleMode);
+            }
+        }
+    }
+}
