@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using CefSharp;
 using CefSharp.WinForms;
@@ -23,7 +24,7 @@ namespace AutomationBrowser.Tests
                 ChromiumWebBrowser browser = new ChromiumWebBrowser("") { RequestHandler = handler };
                 int states = 0;
                 LoadErrorEventArgs error = null;
-                browser.LoadingStateChanged += (s, e) => states++;
+                browser.LoadingStateChanged += (s, e) => Interlocked.Increment(ref states);
                 browser.LoadError += (s, e) => error = e;
 
                 browser.Load(server.Url);
@@ -46,14 +47,18 @@ namespace AutomationBrowser.Tests
             using (LoopbackServer server = new LoopbackServer(c => LoopbackServer.Reply(c, 200, "<html><body>" + c.Request.RawUrl + "</body></html>")))
             using (BehindTheGate gate = new BehindTheGate())
             {
+                int states = 0;
+                gate.ChromeBrowser.LoadingStateChanged += (s, e) => Interlocked.Increment(ref states);
                 gate.Connect(server.Url + "first");
                 gate.Connect(server.Url + "second");
+                Assert.True(Sandbox.PumpUntil(() => states == 4));
                 Button back = gate.Get<Button>("backButton");
                 Button forward = gate.Get<Button>("forewardButton");
-                Assert.True(Sandbox.PumpUntil(() => back.Enabled));
+                Assert.True(back.Enabled);
 
                 gate.Call("backButton_Click", back, System.EventArgs.Empty);
-                Assert.True(Sandbox.PumpUntil(() => server.Requests.Last().RawUrl == "/first"));
+                Assert.True(Sandbox.PumpUntil(() => states == 6));
+                Assert.Equal("/first", server.Requests.Last().RawUrl);
                 Assert.True(forward.Enabled);
                 Assert.False(back.Enabled);
             }
