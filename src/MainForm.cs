@@ -1151,7 +1151,7 @@ namespace AutomationBrowser
 		{
 			if (listView.Items.Count > 0) 
 			{
-				foreach (ListViewItem item in listView.Items) 
+				foreach (ListViewItem item in new System.Collections.ArrayList(listView.Items)) 
 				{
 					listView.Items.Remove(item);
 					item.Tag = null;

@@ -101,26 +101,18 @@ namespace AutomationBrowser.Tests
 
         public T Get<T>(string field)
         {
-            return (T)typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+            return Private.Get<T>(Form, field);
         }
 
         public void Set(string field, object value)
         {
-            typeof(MainForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Form, value);
+            Private.Set(Form, field, value);
         }
 
         /// <summary>Calls one of MainForm's own methods, such as a handler.</summary>
         public object Call(string method, params object[] args)
         {
-            try
-            {
-                return typeof(MainForm).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                    .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(Form, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
+            return Private.Call(Form, method, args);
         }
 
         public string Status
@@ -147,6 +139,37 @@ namespace AutomationBrowser.Tests
             Form.Close();
             Form.Dispose();
             Sandbox.Pump(50);
+        }
+    }
+
+    /// <summary>
+    /// Reaches the private fields and handlers of the program's windows, as their events would.
+    /// </summary>
+    static class Private
+    {
+        private const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        public static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, Members).GetValue(target);
+        }
+
+        public static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, Members).SetValue(target, value);
+        }
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethods(Members)
+                    .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
         }
     }
 

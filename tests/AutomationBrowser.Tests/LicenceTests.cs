@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace AutomationBrowser.Tests
@@ -6,16 +8,33 @@ namespace AutomationBrowser.Tests
     public class LicenceTests
     {
         [Fact]
-        public void NoLicenceFileOrAKeyOfAnotherMachineIsNotValid()
+        public void NoLicenceFileOrAKeyEnteredForAnotherMachineIsNotValid()
         {
-            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "licence");
             Licence licence = new Licence();
             Assert.Equal(0, licence.LoadFrom(file));
             Assert.False(licence.IsValid());
 
-            File.WriteAllLines(file, new[] { "ACME Automation", "0123456789abcdef0123456789abcdef" });
+            using (LicenceForm form = new LicenceForm(file))
+            {
+                Private.Get<TextBox>(form, "txtName").Text = "ACME Automation";
+                Private.Get<TextBox>(form, "txtKey").Text = "0123456789abcdef0123456789abcdef";
+                Private.Call(form, "btnOK_Click", form, EventArgs.Empty);
+                Assert.Equal(DialogResult.Retry, form.DialogResult);
+            }
             Assert.Equal(2, licence.LoadFrom(file));
             Assert.False(licence.IsValid());
+        }
+
+        [Fact]
+        public void AboutBoxNamesTheProductAndReportsTheSystem()
+        {
+            using (AboutBox1 about = new AboutBox1())
+            {
+                Assert.Equal("AutomationBrowser", about.GetAppName());
+                Assert.Equal("Version " + typeof(MainForm).Assembly.GetName().Version, Private.Get<Label>(about, "labelVersion").Text);
+                Assert.Contains(" OS Name:  " + SystemInfo.GetOsName(), Private.Get<TextBox>(about, "textBoxDescription").Text);
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using AutomationBrowser.Properties;
 using Xunit;
@@ -51,16 +52,18 @@ namespace AutomationBrowser.Tests
         }
 
         [Fact]
-        public void SaveWritesTheListAndClosingStoresTheWindow()
+        public void SaveWritesTheListClosingStoresTheWindowAndNewClears()
         {
             using (BehindTheGate gate = new BehindTheGate())
             {
-                Add(gate, "PLC <1>", "http://127.0.0.1/1");
+                ListView listView = gate.Get<ListView>("listView");
+                foreach (string name in new[] { "PLC <1>", "PLC 2", "PLC 3" })
+                    Add(gate, name, "http://127.0.0.1/" + listView.Items.Count);
                 gate.Call("saveToolStripMenuItem_Click", gate.Form, EventArgs.Empty);
                 Assert.False(gate.Get<bool>("Modified"));
 
                 ListView loaded = new ListView();
-                Assert.Equal(1, Station.LoadStations(Sandbox.AppDataFile("MB_STATION.xml"), loaded));
+                Assert.Equal(3, Station.LoadStations(Sandbox.AppDataFile("MB_STATION.xml"), loaded));
                 Assert.Equal("PLC <1>", loaded.Items[0].Text);
 
                 gate.Form.Size = new System.Drawing.Size(900, 640);
@@ -68,6 +71,25 @@ namespace AutomationBrowser.Tests
                 Settings.Default.Reload();
                 Assert.Equal(gate.Form.Size, Settings.Default.Size);
                 Assert.Equal(gate.Get<SplitContainer>("splitContainer1").SplitterDistance, Settings.Default.SplitterDistance);
+
+                gate.Call("newToolStripMenuItem_Click", gate.Form, EventArgs.Empty);
+                Assert.Empty(listView.Items);
+                Assert.True(gate.Get<bool>("Modified"));
+            }
+        }
+
+        [Fact]
+        public void AdsTimerShowsTheNextAdAndAClickedAdIsLoaded()
+        {
+            using (LoopbackServer server = PlcServer())
+            using (BehindTheGate gate = new BehindTheGate())
+            {
+                gate.Set("bShowAds", true);
+                gate.Call("timerForAds_Tick", gate.Form, EventArgs.Empty);
+                Assert.Equal(1, gate.Get<int>("adsIndex"));
+
+                gate.Call("webAds_Navigating", gate.Form, new WebBrowserNavigatingEventArgs(new Uri(server.Url + "ad"), ""));
+                Assert.True(Sandbox.PumpUntil(() => server.Requests.Any(r => r.RawUrl == "/ad")));
             }
         }
 
