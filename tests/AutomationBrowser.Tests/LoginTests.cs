@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -6,20 +7,22 @@ namespace AutomationBrowser.Tests
 {
     public class LoginTests
     {
-        /// <summary>Starts the download and waits for Target's event; answers its arguments.</summary>
-        private static Target.TargetEventArgs Download(Target target, string url)
+        /// <summary>Starts the request and waits for Target's event; answers its arguments.</summary>
+        private static Target.TargetEventArgs Await(Target target, Action start)
         {
             bool done = false;
             Target.TargetEventArgs args = null;
             Target.TargetEventHandler handler = (s, e) => { args = e; done = true; };
             target.MyEvent += handler;
-            if (url != null)
-                target.StartUrlJump(url);
-            else
-                target.SendVpiLoginRequest("admin", "secret");
+            start();
             Assert.True(Sandbox.PumpUntil(() => done));
             target.MyEvent -= handler;
             return args;
+        }
+
+        internal static Target.TargetEventArgs Download(Target target, string url)
+        {
+            return Await(target, () => target.StartUrlJump(url));
         }
 
         [Fact]
@@ -90,14 +93,14 @@ namespace AutomationBrowser.Tests
                 Assert.Null(Download(target, server.Url));
                 Assert.Equal(Target.ResultCode.RES_VPI_LOGIN, target.Result);
 
-                Assert.Null(Download(target, null));
+                Assert.Null(Await(target, () => target.SendVpiLoginRequest("admin", "secret")));
                 Assert.Equal(Target.ResultCode.RES_RELOAD, target.Result);
                 Assert.Equal("Session-ID=5bd007fb", target.Cookie);
 
                 accept = false;
                 Target refused = new Target();
                 Download(refused, server.Url);
-                Assert.Null(Download(refused, null));
+                Assert.Null(Await(refused, () => refused.SendVpiLoginRequest("admin", "secret")));
                 Assert.Equal(Target.ResultCode.RES_VPI_LOGIN, refused.Result);
                 Assert.Null(refused.Cookie);
             }
