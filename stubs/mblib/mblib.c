@@ -45,8 +45,9 @@ typedef struct {
 
 static int initialized, running, loadState, dirty, pendingJump, autoScale;
 static int width = 800, height = 600;
+static int mouseX, mouseY, mouseDown, keyUpDown, keyChar;
 static void *wndHandle;
-static char url[1024], jumpURL[1024], jumpView[1024], simulateKey[256], startProcessDir[1024];
+static char url[1024], jumpURL[1024], jumpView[1024], simulateKey[256], startProcessDir[1024], keyEvent[64];
 static char username[2][256], password[2][256], cookie[1024], cookiePath[1024];
 static Variable variables[MAX_VARS];
 static int variableCount;
@@ -241,6 +242,9 @@ void MBL_confirmUrlJump(const char *href)
 
 int MBL_mouseDown(int x, int y)
 {
+    mouseX = x;
+    mouseY = y;
+    mouseDown = 1;
     dirty = 1;
     trace("mouseDown %d %d", x, y);
     return 0;
@@ -248,6 +252,9 @@ int MBL_mouseDown(int x, int y)
 
 int MBL_mouseUp(int x, int y)
 {
+    mouseX = x;
+    mouseY = y;
+    mouseDown = 0;
     dirty = 1;
     trace("mouseUp %d %d", x, y);
     return 0;
@@ -255,22 +262,26 @@ int MBL_mouseUp(int x, int y)
 
 int MBL_mouseDrag(int x, int y)
 {
+    mouseX = x;
+    mouseY = y;
     trace("mouseDrag %d %d", x, y);
     return 0;
 }
 
-void MBL_setKeyEvent(int keyUpDown, const unsigned char *event)
+void MBL_setKeyEvent(int upDown, const unsigned char *event)
 {
-    char name[64];
-    copyText(name, sizeof name, event);
+    keyUpDown = upDown;
+    copyText(keyEvent, sizeof keyEvent, event);
     dirty = 1;
-    trace("setKeyEvent %d %s", keyUpDown, name);
+    trace("setKeyEvent %d %s", keyUpDown, keyEvent);
 }
 
-void MBL_setKeyChar(int keyUpDown, int wChar)
+void MBL_setKeyChar(int upDown, int wChar)
 {
+    keyUpDown = upDown;
+    keyChar = wChar;
     dirty = 1;
-    trace("setKeyChar %d %d", keyUpDown, wChar);
+    trace("setKeyChar %d %d", keyUpDown, keyChar);
 }
 
 static Variable *findVariable(const char *name, int type)
