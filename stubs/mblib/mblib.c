@@ -232,41 +232,27 @@ void MBL_viewJump(const unsigned char *teqName)
 
 void MBL_confirmUrlJump(const char *href)
 {
-    if (href) {
-        memmove(url, href, strnlen(href, sizeof url - 1));
-        url[strnlen(href, sizeof url - 1)] = 0;
-    }
+    if (href)
+        snprintf(url, sizeof url, "%s", href);
     startLoading();
     trace("confirmUrlJump %s", url);
 }
 
-int MBL_mouseDown(int x, int y)
+static int mouse(const char *name, int x, int y, int button)
 {
     mouseX = x;
     mouseY = y;
-    mouseDown = 1;
-    dirty = 1;
-    trace("mouseDown %d %d", x, y);
+    if (button >= 0) {
+        mouseDown = button;
+        dirty = 1;
+    }
+    trace("%s %d %d", name, x, y);
     return 0;
 }
 
-int MBL_mouseUp(int x, int y)
-{
-    mouseX = x;
-    mouseY = y;
-    mouseDown = 0;
-    dirty = 1;
-    trace("mouseUp %d %d", x, y);
-    return 0;
-}
-
-int MBL_mouseDrag(int x, int y)
-{
-    mouseX = x;
-    mouseY = y;
-    trace("mouseDrag %d %d", x, y);
-    return 0;
-}
+int MBL_mouseDown(int x, int y) { return mouse("mouseDown", x, y, 1); }
+int MBL_mouseUp(int x, int y) { return mouse("mouseUp", x, y, 0); }
+int MBL_mouseDrag(int x, int y) { return mouse("mouseDrag", x, y, -1); }
 
 void MBL_setKeyEvent(int upDown, const unsigned char *event)
 {

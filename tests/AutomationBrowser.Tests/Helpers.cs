@@ -143,6 +143,30 @@ namespace AutomationBrowser.Tests
     }
 
     /// <summary>
+    /// Runs one of Target's requests to its event.
+    /// </summary>
+    static class Targets
+    {
+        /// <summary>Starts the request and waits for Target's event; answers its arguments.</summary>
+        public static Target.TargetEventArgs Await(Target target, Action start)
+        {
+            bool done = false;
+            Target.TargetEventArgs args = null;
+            Target.TargetEventHandler handler = (s, e) => { args = e; done = true; };
+            target.MyEvent += handler;
+            start();
+            Assert.True(Sandbox.PumpUntil(() => done));
+            target.MyEvent -= handler;
+            return args;
+        }
+
+        public static Target.TargetEventArgs Download(Target target, string url)
+        {
+            return Await(target, () => target.StartUrlJump(url));
+        }
+    }
+
+    /// <summary>
     /// Reaches the private fields and handlers of the program's windows, as their events would.
     /// </summary>
     static class Private

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -7,24 +6,6 @@ namespace AutomationBrowser.Tests
 {
     public class LoginTests
     {
-        /// <summary>Starts the request and waits for Target's event; answers its arguments.</summary>
-        private static Target.TargetEventArgs Await(Target target, Action start)
-        {
-            bool done = false;
-            Target.TargetEventArgs args = null;
-            Target.TargetEventHandler handler = (s, e) => { args = e; done = true; };
-            target.MyEvent += handler;
-            start();
-            Assert.True(Sandbox.PumpUntil(() => done));
-            target.MyEvent -= handler;
-            return args;
-        }
-
-        internal static Target.TargetEventArgs Download(Target target, string url)
-        {
-            return Await(target, () => target.StartUrlJump(url));
-        }
-
         [Fact]
         public void ServerAndProxyChallengesAskForCredentialsWithTheirRealm()
         {
@@ -39,19 +20,19 @@ namespace AutomationBrowser.Tests
             }))
             {
                 Target target = new Target();
-                Assert.NotNull(Download(target, server.Url).Error);
+                Assert.NotNull(Targets.Download(target, server.Url).Error);
                 Assert.Equal(Target.ResultCode.RES_HTTP_AUTH, target.Result);
                 Assert.False(target.IsProxyAuth);
                 Assert.Equal("PLC Web", target.getRealm());
 
                 target.httpUsername = "admin";
                 target.httpPassword = "secret";
-                Assert.Null(Download(target, server.Url));
+                Assert.Null(Targets.Download(target, server.Url));
                 Assert.Equal(Target.ResultCode.RES_NULL, target.Result);
                 Assert.False(target.IsApplet);
 
                 Target proxied = new Target();
-                Download(proxied, server.Url + "proxy");
+                Targets.Download(proxied, server.Url + "proxy");
                 Assert.Equal(Target.ResultCode.RES_HTTP_AUTH, proxied.Result);
                 Assert.True(proxied.IsProxyAuth);
                 Assert.Equal("Gateway", proxied.getRealm());
@@ -66,11 +47,11 @@ namespace AutomationBrowser.Tests
                 : "<html><body><form method=\"post\" action=\"/login.cgi\"><input type=\"password\" name=\"pwd\"></form></body></html>")))
             {
                 Target target = new Target();
-                Assert.Null(Download(target, server.Url));
+                Assert.Null(Targets.Download(target, server.Url));
                 Assert.Equal(Target.ResultCode.RES_SBC_LOGIN, target.Result);
 
                 target.Cookie = "pwd=SECRET";
-                Assert.Null(Download(target, server.Url));
+                Assert.Null(Targets.Download(target, server.Url));
                 Assert.Equal(Target.ResultCode.RES_NULL, target.Result);
             }
         }
@@ -90,17 +71,17 @@ namespace AutomationBrowser.Tests
             }))
             {
                 Target target = new Target();
-                Assert.Null(Download(target, server.Url));
+                Assert.Null(Targets.Download(target, server.Url));
                 Assert.Equal(Target.ResultCode.RES_VPI_LOGIN, target.Result);
 
-                Assert.Null(Await(target, () => target.SendVpiLoginRequest("admin", "secret")));
+                Assert.Null(Targets.Await(target, () => target.SendVpiLoginRequest("admin", "secret")));
                 Assert.Equal(Target.ResultCode.RES_RELOAD, target.Result);
                 Assert.Equal("Session-ID=5bd007fb", target.Cookie);
 
                 accept = false;
                 Target refused = new Target();
-                Download(refused, server.Url);
-                Assert.Null(Await(refused, () => refused.SendVpiLoginRequest("admin", "secret")));
+                Targets.Download(refused, server.Url);
+                Assert.Null(Targets.Await(refused, () => refused.SendVpiLoginRequest("admin", "secret")));
                 Assert.Equal(Target.ResultCode.RES_VPI_LOGIN, refused.Result);
                 Assert.Null(refused.Cookie);
             }

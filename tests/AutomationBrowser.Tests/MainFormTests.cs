@@ -8,7 +8,7 @@ namespace AutomationBrowser.Tests
 {
     public class MainFormTests
     {
-        private const string AppletPage = "<html><body><applet code=\"imaster.class\" width=\"640\"></applet></body></html>";
+        internal const string AppletPage = "<html><body><applet code=\"imaster.class\" width=\"640\"></applet></body></html>";
 
         private static void Add(BehindTheGate gate, string name, string url)
         {

@@ -6,8 +6,6 @@ namespace AutomationBrowser.Tests
 {
     public class MicroBrowserTests
     {
-        private const string AppletPage = "<html><body><applet code=\"imaster.class\" width=\"640\"></applet></body></html>";
-
         private static int LoadState(BehindTheGate gate)
         {
             MicroBrowser.T_MBUpdParam update = gate.MicroBrowser.m_MBP;
@@ -17,7 +15,7 @@ namespace AutomationBrowser.Tests
         [Fact]
         public void UrlJumpOfTheEngineLoadsTheNewUrlOrConfirmsTheOneShown()
         {
-            using (LoopbackServer server = new LoopbackServer(c => LoopbackServer.Reply(c, 200, c.Request.RawUrl == "/" ? AppletPage : "<html></html>")))
+            using (LoopbackServer server = new LoopbackServer(c => LoopbackServer.Reply(c, 200, c.Request.RawUrl == "/" ? MainFormTests.AppletPage : "<html></html>")))
             using (BehindTheGate gate = new BehindTheGate())
             {
                 gate.Connect(server.Url);

@@ -32,7 +32,7 @@ namespace AutomationBrowser.Tests
                 foreach (string path in new[] { "gzip", "utf16" })
                 {
                     Target target = new Target();
-                    Assert.Null(LoginTests.Download(target, server.Url + path));
+                    Assert.Null(Targets.Download(target, server.Url + path));
                     Assert.Equal(Target.ResultCode.RES_WEBVISU_V2, target.Result);
                     Assert.True(target.IsApplet);
                 }
