@@ -167,6 +167,45 @@ namespace AutomationBrowser.Tests
     }
 
     /// <summary>
+    /// Answers each modal dialog that opens while it lives, as a user would: a WinForms timer hands
+    /// the dialog to the test's answer, which reads what it shows, fills its fields and sets its
+    /// DialogResult.
+    /// </summary>
+    sealed class DialogAnswerer : IDisposable
+    {
+        private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 20 };
+        private Form answered;
+
+        public DialogAnswerer(Action<Form> answer)
+        {
+            timer.Tick += delegate
+            {
+                // A dialog shown again keeps its last DialogResult: it is told apart by being hidden between.
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible && f != answered);
+                if (dialog != null)
+                {
+                    answered = dialog;
+                    dialog.VisibleChanged -= Hidden;
+                    dialog.VisibleChanged += Hidden;
+                    answer(dialog);
+                }
+            };
+            timer.Start();
+        }
+
+        private void Hidden(object sender, EventArgs e)
+        {
+            if (!((Form)sender).Visible)
+                answered = null;
+        }
+
+        public void Dispose()
+        {
+            timer.Dispose();
+        }
+    }
+
+    /// <summary>
     /// Reaches the private fields and handlers of the program's windows, as their events would.
     /// </summary>
     static class Private

@@ -1,38 +1,67 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace AutomationBrowser.Tests
 {
     public class LoginTests
     {
+        private const string BasicAdminSecret = "Basic YWRtaW46c2VjcmV0";   // admin:secret
+
+        /// <summary>Answers the LoginBox with the user name and password, or as it is filled in.</summary>
+        private static void Answer(Form dialog, string username, string password, bool savePassword)
+        {
+            if (username != null)
+                Private.Get<TextBox>(dialog, "txtUserName").Text = username;
+            if (password != null)
+                Private.Get<TextBox>(dialog, "txtPassword").Text = password;
+            if (savePassword)
+                Private.Get<CheckBox>(dialog, "cbSavePassword").Checked = true;
+            dialog.DialogResult = DialogResult.OK;
+        }
+
         [Fact]
-        public void ServerAndProxyChallengesAskForCredentialsWithTheirRealm()
+        public void ServerLoginRetriesWithBasicCredentialsAndSavesThem()
         {
             using (LoopbackServer server = new LoopbackServer(c =>
             {
-                if (c.Request.RawUrl == "/proxy")
-                    LoopbackServer.Reply(c, 407, "", "Proxy-Authenticate", "Basic realm=\"Gateway\"");
-                else if (c.Request.Headers["Authorization"] == "Basic YWRtaW46c2VjcmV0")   // admin:secret
+                if (c.Request.Headers["Authorization"] == BasicAdminSecret)
                     LoopbackServer.Reply(c, 200, "<html><body>PLC</body></html>");
                 else
                     LoopbackServer.Reply(c, 401, "", "WWW-Authenticate", "Basic realm=\"PLC Web\"");
             }))
+            using (BehindTheGate gate = new BehindTheGate())
             {
-                Target target = new Target();
-                Assert.NotNull(Targets.Download(target, server.Url).Error);
-                Assert.Equal(Target.ResultCode.RES_HTTP_AUTH, target.Result);
-                Assert.False(target.IsProxyAuth);
-                Assert.Equal("PLC Web", target.getRealm());
+                string baseUrl = server.Url.TrimEnd('/');
+                List<string> shown = new List<string>();
+                using (new DialogAnswerer(d =>
+                {
+                    shown.Add(Private.Get<Label>(d, "labelServer").Text + " " + Private.Get<Label>(d, "labelRealm").Text + " "
+                        + Private.Get<TextBox>(d, "txtUserName").Text + ":" + Private.Get<TextBox>(d, "txtPassword").Text + " " + Private.Get<CheckBox>(d, "cbSavePassword").Checked);
+                    Answer(d, shown.Count == 1 ? "admin" : null, shown.Count == 1 ? "secret" : null, true);
+                }))
+                {
+                    gate.Connect(server.Url);
+                    Assert.Same(gate.ChromeBrowser, gate.Get<Panel>("panelBrowser").Controls[0]);
+                    Assert.True(Sandbox.PumpUntil(() => server.Requests.Count(r => r.Headers["Authorization"] == BasicAdminSecret) == 2));
+                    Assert.Equal(1, Credentials.LoadFrom(Sandbox.AppDataFile(Credentials.DefaultFileName)));
+                    Assert.Equal("admin", Credentials.GetCrentialsWithKey(baseUrl + "#WWW").Username);
 
-                target.httpUsername = "admin";
-                target.httpPassword = "secret";
-                Assert.Null(Targets.Download(target, server.Url));
-                Assert.Equal(Target.ResultCode.RES_NULL, target.Result);
-                Assert.False(target.IsApplet);
+                    gate.Connect(server.Url);
+                }
+                Assert.Equal(new[] { baseUrl + " PLC Web : False", baseUrl + " PLC Web admin:secret True" }, shown);
+            }
+        }
 
+        [Fact]
+        public void ProxyChallengeAsksForProxyCredentialsWithItsRealm()
+        {
+            using (LoopbackServer server = new LoopbackServer(c => LoopbackServer.Reply(c, 407, "", "Proxy-Authenticate", "Basic realm=\"Gateway\"")))
+            {
                 Target proxied = new Target();
-                Targets.Download(proxied, server.Url + "proxy");
+                Assert.NotNull(Targets.Download(proxied, server.Url));
                 Assert.Equal(Target.ResultCode.RES_HTTP_AUTH, proxied.Result);
                 Assert.True(proxied.IsProxyAuth);
                 Assert.Equal("Gateway", proxied.getRealm());
@@ -40,50 +69,45 @@ namespace AutomationBrowser.Tests
         }
 
         [Fact]
-        public void SbcLoginFormAsksForThePasswordCookie()
+        public void SbcLoginAsksForThePasswordAndReloadsWithItsCookie()
         {
             using (LoopbackServer server = new LoopbackServer(c => LoopbackServer.Reply(c, 200, c.Request.Headers["Cookie"] == "pwd=SECRET"
                 ? "<html><body>PLC</body></html>"
                 : "<html><body><form method=\"post\" action=\"/login.cgi\"><input type=\"password\" name=\"pwd\"></form></body></html>")))
+            using (BehindTheGate gate = new BehindTheGate())
             {
-                Target target = new Target();
-                Assert.Null(Targets.Download(target, server.Url));
-                Assert.Equal(Target.ResultCode.RES_SBC_LOGIN, target.Result);
+                bool userNameEnabled = true;
+                using (new DialogAnswerer(d =>
+                {
+                    userNameEnabled = Private.Get<TextBox>(d, "txtUserName").Enabled;
+                    Answer(d, null, "secret", false);
+                }))
+                    gate.Connect(server.Url);
 
-                target.Cookie = "pwd=SECRET";
-                Assert.Null(Targets.Download(target, server.Url));
-                Assert.Equal(Target.ResultCode.RES_NULL, target.Result);
+                Assert.False(userNameEnabled);
+                Assert.True(Sandbox.PumpUntil(() => server.Requests.Count(r => r.Headers["Cookie"] == "pwd=SECRET") == 2));
             }
         }
 
         [Fact]
-        public void VpiLoginReloadsWithTheSessionCookieOrAsksAgain()
+        public void VpiLoginAsksAgainWhenRefusedAndReloadsWithTheSessionCookie()
         {
-            bool accept = true;
             using (LoopbackServer server = new LoopbackServer(c =>
             {
-                if (c.Request.RawUrl != "/servlet/vpilogin")
-                    LoopbackServer.Reply(c, 200, "<html></html>", "X-Vpi-Tag", "VPI-Login");
-                else if (accept && new StreamReader(c.Request.InputStream).ReadToEnd() == "user=admin&password=secret")
-                    LoopbackServer.Reply(c, 200, "", "Set-Cookie", "Session-ID=5bd007fb; path=/");
+                if (c.Request.RawUrl == "/servlet/vpilogin")
+                    LoopbackServer.Reply(c, 200, "", new StreamReader(c.Request.InputStream).ReadToEnd() == "user=admin&password=secret"
+                        ? new[] { "Set-Cookie", "Session-ID=5bd007fb; path=/" } : new string[0]);
                 else
-                    LoopbackServer.Reply(c, 200, "");
+                    LoopbackServer.Reply(c, 200, "<html></html>", c.Request.Headers["Cookie"] == null ? new[] { "X-Vpi-Tag", "VPI-Login" } : new string[0]);
             }))
+            using (BehindTheGate gate = new BehindTheGate())
             {
-                Target target = new Target();
-                Assert.Null(Targets.Download(target, server.Url));
-                Assert.Equal(Target.ResultCode.RES_VPI_LOGIN, target.Result);
+                int asked = 0;
+                using (new DialogAnswerer(d => Answer(d, "admin", ++asked == 1 ? "wrong" : "secret", false)))
+                    gate.Connect(server.Url);
 
-                Assert.Null(Targets.Await(target, () => target.SendVpiLoginRequest("admin", "secret")));
-                Assert.Equal(Target.ResultCode.RES_RELOAD, target.Result);
-                Assert.Equal("Session-ID=5bd007fb", target.Cookie);
-
-                accept = false;
-                Target refused = new Target();
-                Targets.Download(refused, server.Url);
-                Assert.Null(Targets.Await(refused, () => refused.SendVpiLoginRequest("admin", "secret")));
-                Assert.Equal(Target.ResultCode.RES_VPI_LOGIN, refused.Result);
-                Assert.Null(refused.Cookie);
+                Assert.Equal(2, asked);
+                Assert.True(Sandbox.PumpUntil(() => server.Requests.Count(r => r.Headers["Cookie"] == "Session-ID=5bd007fb") == 2));
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using AutomationBrowser.Properties;
@@ -28,6 +29,35 @@ namespace AutomationBrowser.Tests
                 else
                     LoopbackServer.Reply(c, 200, "<html><body>PLC</body></html>");
             });
+        }
+
+        [Fact]
+        public void StartLoadsTheStationsAndTheWindowThenStopsAtTheExpiryCheck()
+        {
+            Sandbox.Enter();
+            ListView stations = new ListView();
+            foreach (Station s in new[] { new Station("Press", "http://127.0.0.1/press") { Start_mode = Station.StartMode.FORCE_MICROBROWSER }, new Station("Line", "http://127.0.0.1/line") })
+                stations.Items.Add(new ListViewItem(new[] { s.Name, s.Href }) { Tag = s });
+            Station.SaveStations(Sandbox.AppDataFile("MB_STATION.xml"), stations);
+            Settings.Default.AutoStart = false;
+            Settings.Default.Size = new Size(820, 600);
+
+            string message = null;
+            using (new DialogAnswerer(d => { message = Private.Get<string>(d, "msgbox_text"); d.DialogResult = DialogResult.OK; }))
+            using (MainForm form = new MainForm())
+            {
+                Record.Exception(() => form.Show());   // however opening Strings.UrlForUpdate fails here
+
+                Assert.Equal(2, Private.Get<ListView>(form, "listView").Items.Count);
+                Assert.Equal("Press", Private.Get<TextBox>(form, "txtName").Text);
+                Assert.Equal("http://127.0.0.1/press", Private.Get<TextBox>(form, "txtUrl").Text);
+                Assert.Equal("MicroBrowser", Private.Get<Button>(form, "btnAutoMB").Text);
+                Assert.Equal(new Size(820, 600), form.Size);
+
+                Assert.Equal(Strings.UpdateIsNeed, message);
+                Assert.Null(Private.Get<WebForm>(form, "webForm"));
+                Assert.False(Private.Get<Timer>(form, "timerForAds").Enabled);
+            }
         }
 
         [Fact]
