@@ -147,22 +147,17 @@ namespace AutomationBrowser.Tests
     /// </summary>
     static class Targets
     {
-        /// <summary>Starts the request and waits for Target's event; answers its arguments.</summary>
-        public static Target.TargetEventArgs Await(Target target, Action start)
+        /// <summary>Starts the download and waits for Target's event; answers its arguments.</summary>
+        public static Target.TargetEventArgs Download(Target target, string url)
         {
             bool done = false;
             Target.TargetEventArgs args = null;
             Target.TargetEventHandler handler = (s, e) => { args = e; done = true; };
             target.MyEvent += handler;
-            start();
+            target.StartUrlJump(url);
             Assert.True(Sandbox.PumpUntil(() => done));
             target.MyEvent -= handler;
             return args;
-        }
-
-        public static Target.TargetEventArgs Download(Target target, string url)
-        {
-            return Await(target, () => target.StartUrlJump(url));
         }
     }
 

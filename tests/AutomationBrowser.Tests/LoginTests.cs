@@ -10,15 +10,13 @@ namespace AutomationBrowser.Tests
     {
         private const string BasicAdminSecret = "Basic YWRtaW46c2VjcmV0";   // admin:secret
 
-        /// <summary>Answers the LoginBox with the user name and password, or as it is filled in.</summary>
+        /// <summary>Fills in the LoginBox (the user name unless null) and presses OK.</summary>
         private static void Answer(Form dialog, string username, string password, bool savePassword)
         {
             if (username != null)
                 Private.Get<TextBox>(dialog, "txtUserName").Text = username;
-            if (password != null)
-                Private.Get<TextBox>(dialog, "txtPassword").Text = password;
-            if (savePassword)
-                Private.Get<CheckBox>(dialog, "cbSavePassword").Checked = true;
+            Private.Get<TextBox>(dialog, "txtPassword").Text = password;
+            Private.Get<CheckBox>(dialog, "cbSavePassword").Checked = savePassword;
             dialog.DialogResult = DialogResult.OK;
         }
 
@@ -40,7 +38,10 @@ namespace AutomationBrowser.Tests
                 {
                     shown.Add(Private.Get<Label>(d, "labelServer").Text + " " + Private.Get<Label>(d, "labelRealm").Text + " "
                         + Private.Get<TextBox>(d, "txtUserName").Text + ":" + Private.Get<TextBox>(d, "txtPassword").Text + " " + Private.Get<CheckBox>(d, "cbSavePassword").Checked);
-                    Answer(d, shown.Count == 1 ? "admin" : null, shown.Count == 1 ? "secret" : null, true);
+                    if (shown.Count == 1)
+                        Answer(d, "admin", "secret", true);
+                    else
+                        d.DialogResult = DialogResult.OK;   // as it is filled in
                 }))
                 {
                     gate.Connect(server.Url);

@@ -34,7 +34,6 @@ namespace AutomationBrowser.Tests
         [Fact]
         public void StartLoadsTheStationsAndTheWindowThenStopsAtTheExpiryCheck()
         {
-            Sandbox.Enter();
             ListView stations = new ListView();
             foreach (Station s in new[] { new Station("Press", "http://127.0.0.1/press") { Start_mode = Station.StartMode.FORCE_MICROBROWSER }, new Station("Line", "http://127.0.0.1/line") })
                 stations.Items.Add(new ListViewItem(new[] { s.Name, s.Href }) { Tag = s });
