@@ -171,7 +171,7 @@ namespace AutomationBrowser
 			microBrowser.KeyPress += new KeyPressEventHandler(MicroBrowser_KeyPress);
 
 			CefSettings settings = new CefSettings();
-			settings.IgnoreCertificateErrors = true;
+			settings.IgnoreCertificateErrors = false;
 
 			Cef.Initialize(settings);
 
@@ -1167,8 +1167,8 @@ namespace AutomationBrowser
 		
 		private void SaveDocument(string filePath)
 		{
-			Station.SaveStations(filePath, listView);
-			Modified = false;
+			if (Station.SaveStations(filePath, listView) == 0)
+				Modified = false;
 		}
 		private void SaveDocument()
 		{
@@ -1278,6 +1278,7 @@ namespace AutomationBrowser
             
 			cms.Show(Cursor.Position);
 			cms.ItemClicked += new ToolStripItemClickedEventHandler(listViewContexMenu_ItemClicked);
+			cms.Closed += delegate { BeginInvoke(new Action(cms.Dispose)); };
 		}
 
 		private void listViewContexMenu_ItemClicked(object sender, ToolStripItemClickedEventArgs e)

@@ -160,9 +160,11 @@ namespace AutomationBrowser
     }
     public void Load (string sHref)
     {
-        // Init runs only once. Later loads just replace the URL and restart.
+        // Init runs only once. Later loads stop the engine, replace the URL and restart, because
+        // MBL_start may only be called while stopped.
         if (!isInitialized)
             Init ();
+        Stop ();
         SetURL (sHref);
         Start ();
     }
@@ -235,9 +237,9 @@ namespace AutomationBrowser
     //-------------------------------------
     protected override void OnHandleDestroyed (EventArgs evt)
     {
-      // The engine is stopped and closed while the handle still exists, before base processing
-      // destroys it.
-      NativeMethods.MBL_stop ();
+      // The engine and its repaint timer are stopped and the engine closed while the handle still
+      // exists, before base processing destroys it.
+      Stop ();
       NativeMethods.MBL_close ();
 
       base.OnHandleDestroyed (evt);
@@ -576,6 +578,9 @@ namespace AutomationBrowser
 
     public void SetKeyChar (char wChar)
     {
+      // Like the other input, characters go to the engine only while the repaint timer runs.
+      if (!repaintTimer.Enabled)
+        return;
       // Backspace, escape and return already go through KeyEvents as BS, ESC and ENTER. Passing
       // them here as characters too would deliver them twice.
       if (wChar == '\b' || wChar == 0x1b || wChar == '\r') // backspace, escape and return are sent as key events

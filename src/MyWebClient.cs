@@ -45,8 +45,8 @@ namespace AutomationBrowser
             }
             catch (WebException ex)
             {
-                // Only protocol errors carrying an HTTP response set HttpStatusCode and are
-                // rethrown; any other WebException is swallowed and the method returns null.
+                // Only protocol errors carrying an HTTP response set HttpStatusCode; every
+                // WebException is rethrown.
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
                     HttpWebResponse response = ex.Response as System.Net.HttpWebResponse;
@@ -59,9 +59,8 @@ namespace AutomationBrowser
                     }
                 }
                 Console.WriteLine("Error: " + ex);
+                throw;
             }
-
-            return null;
         }
     }
 }

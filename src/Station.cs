@@ -166,8 +166,7 @@ namespace AutomationBrowser
 
 
         /// <summary>
-        /// Overwrites the file in full each time and always returns 0, whether or not the write
-        /// succeeded.
+        /// Overwrites the file in full each time and returns 0, or -1 when the write failed.
         /// </summary>
         public static int SaveStations(String filePath, ListView listView)
         {
@@ -197,6 +196,7 @@ namespace AutomationBrowser
             catch (IOException e)
             {
                 Console.WriteLine(e.Message);
+                return -1;
             }
 
             return 0;

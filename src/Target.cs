@@ -107,9 +107,9 @@ namespace AutomationBrowser
 
                     client.Headers[HttpRequestHeader.AcceptEncoding] = "gzip, deflate";
 
-                    // Accept self-signed certificates (https)
+                    // Accept only certificates that pass the usual checks (https)
                     ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(
-                        delegate { return true; }
+                        delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) { return errors == SslPolicyErrors.None; }
                     );
 
                     client.DownloadDataCompleted += delegate (object o, DownloadDataCompletedEventArgs e)
@@ -307,6 +307,7 @@ namespace AutomationBrowser
                     else
                     {
                         int j = auth.IndexOf(' ', i);
+                        if (j < 0) j = auth.Length;
                         if (j > 0)
                         {
                             Realm = auth.Substring(i, j - i);
@@ -352,7 +353,7 @@ namespace AutomationBrowser
                     // UTF8
                     fileContent = Encoding.UTF8.GetString(buffer);
                 }
-                else if (buffer[0] == 0xFF && buffer[1] == 0xFE)
+                else if (buffer[0] == 0xFF && buffer[1] == 0xFE && (buffer[2] != 0 || buffer[3] != 0))
                 {
                     // UTF16 LITTLE_ENDIAN
                     fileContent = Encoding.Unicode.GetString(buffer);
@@ -544,7 +545,9 @@ namespace AutomationBrowser
                         }
                         else
                         {
-                            endString = s.IndexOf(' ', k);
+                            int space = s.IndexOf(' ', k);
+                            if (space > 0 && space < endString)
+                                endString = space;
                         }
                         String code = s.Substring(k, endString - k);
                         Console.WriteLine("Target: Applet [" + code + "]");

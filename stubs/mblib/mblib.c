@@ -98,8 +98,13 @@ int MBL_uninit(void)
     return 1;
 }
 
+/* The engine may be started only when stopped: a start while it runs is refused. */
 void MBL_start(void)
 {
+    if (running) {
+        trace("start refused: running");
+        return;
+    }
     running = 1;
     startLoading();
     trace("start %s", url);

@@ -83,7 +83,7 @@ namespace AutomationBrowser.Tests
             MicroBrowser = new MicroBrowser { HandleKey = false };
             MicroBrowser.MyEvent += Handler<MicroBrowser.MicroBrowserEventHandler>("MicroBrowser_OnEvent");
 
-            Cef.Initialize(new CefSettings { IgnoreCertificateErrors = true });
+            Cef.Initialize(new CefSettings());
             ChromeBrowser = new ChromiumWebBrowser("");
             ChromeBrowser.KeyboardHandler = Form;
             ChromeBrowser.LoadError += Handler<EventHandler<LoadErrorEventArgs>>("ChromeBrowser_LoadError");
@@ -233,7 +233,7 @@ namespace AutomationBrowser.Tests
 
     /// <summary>
     /// An HTTP server on 127.0.0.1 that answers each request through the test's handler and keeps
-    /// what came in.
+    /// what came in; with https, it shows a self-signed certificate that no one trusts.
     /// </summary>
     sealed class LoopbackServer : IDisposable
     {
@@ -241,12 +241,21 @@ namespace AutomationBrowser.Tests
         public readonly string Url;
         public readonly ConcurrentQueue<HttpListenerRequest> Requests = new ConcurrentQueue<HttpListenerRequest>();
 
-        public LoopbackServer(Action<HttpListenerContext> handler)
+        public LoopbackServer(Action<HttpListenerContext> handler, bool https = false)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            Url = (https ? "https" : "http") + "://127.0.0.1:" + port + "/";
             probe.Stop();
+            if (https)
+            {
+                // Mono's HttpListener takes the port's certificate and key from this folder.
+                string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "httplistener", port.ToString());
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                OpenSsl("req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=127.0.0.1 -keyout " + file + ".pem -outform DER -out " + file + ".cer");
+                OpenSsl("rsa -in " + file + ".pem -outform PVK -pvk-none -out " + file + ".pvk");
+            }
             listener.Prefixes.Add(Url);
             listener.Start();
             new Thread(() =>
@@ -265,6 +274,15 @@ namespace AutomationBrowser.Tests
                     }
                 }
             }) { IsBackground = true }.Start();
+        }
+
+        private static void OpenSsl(string arguments)
+        {
+            using (Process openssl = Process.Start(new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                openssl.StandardError.ReadToEnd();
+                openssl.WaitForExit();
+            }
         }
 
         public static void Reply(HttpListenerContext context, int status, string body, params string[] headers)

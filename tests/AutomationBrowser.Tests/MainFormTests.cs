@@ -1,8 +1,12 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using AutomationBrowser.Properties;
+using CefSharp;
+using CefSharp.WinForms;
 using Xunit;
 
 namespace AutomationBrowser.Tests
@@ -56,6 +60,16 @@ namespace AutomationBrowser.Tests
                 Assert.Equal(Strings.UpdateIsNeed, message);
                 Assert.Null(Private.Get<WebForm>(form, "webForm"));
                 Assert.False(Private.Get<Timer>(form, "timerForAds").Enabled);
+
+                // Chromium, as the start set it up, refuses a certificate that no one trusts.
+                using (LoopbackServer https = new LoopbackServer(c => LoopbackServer.Reply(c, 200, "<html></html>"), true))
+                {
+                    LoadErrorEventArgs error = null;
+                    ChromiumWebBrowser chromeBrowser = new ChromiumWebBrowser("");
+                    chromeBrowser.LoadError += (s, e) => error = e;
+                    chromeBrowser.Load(https.Url);
+                    Assert.True(Sandbox.PumpUntil(() => error != null));
+                }
             }
         }
 
@@ -88,11 +102,17 @@ namespace AutomationBrowser.Tests
                 ListView listView = gate.Get<ListView>("listView");
                 foreach (string name in new[] { "PLC <1>", "PLC 2", "PLC 3" })
                     Add(gate, name, "http://127.0.0.1/" + listView.Items.Count);
+                string file = Sandbox.AppDataFile("MB_STATION.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                using (File.Open(file, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                    gate.Call("saveToolStripMenuItem_Click", gate.Form, EventArgs.Empty);
+                Assert.True(gate.Get<bool>("Modified"));
+
                 gate.Call("saveToolStripMenuItem_Click", gate.Form, EventArgs.Empty);
                 Assert.False(gate.Get<bool>("Modified"));
 
                 ListView loaded = new ListView();
-                Assert.Equal(3, Station.LoadStations(Sandbox.AppDataFile("MB_STATION.xml"), loaded));
+                Assert.Equal(3, Station.LoadStations(file, loaded));
                 Assert.Equal("PLC <1>", loaded.Items[0].Text);
 
                 gate.Form.Size = new System.Drawing.Size(900, 640);
@@ -140,15 +160,21 @@ namespace AutomationBrowser.Tests
         }
 
         [Fact]
-        public void ConnectToARefusedAddressShowsTheError()
+        public void ConnectToARefusedAddressOrAnUntrustedCertificateShowsTheError()
         {
             using (LoopbackServer server = PlcServer())
+            using (LoopbackServer https = new LoopbackServer(c => LoopbackServer.Reply(c, 200, "<html></html>"), true))
             using (BehindTheGate gate = new BehindTheGate())
             {
                 string url = server.Url;
                 server.Dispose();
+                string refused = Record.Exception(() => new WebClient().DownloadData(url)).Message;
                 gate.Connect(url);
+                Assert.Equal(Strings.ErrorIs + " " + refused, gate.Status);
+
+                gate.Connect(https.Url);
                 Assert.StartsWith(Strings.ErrorIs, gate.Status);
+                Assert.Empty(gate.Get<Panel>("panelBrowser").Controls);
             }
         }
 

@@ -15,8 +15,9 @@ namespace AutomationBrowser.Tests
         [Fact]
         public void UrlJumpOfTheEngineLoadsTheNewUrlOrConfirmsTheOneShown()
         {
-            using (LoopbackServer server = new LoopbackServer(c => LoopbackServer.Reply(c, 200, c.Request.RawUrl == "/" ? MainFormTests.AppletPage : "<html></html>")))
-            using (BehindTheGate gate = new BehindTheGate())
+            BehindTheGate gate;
+            using (LoopbackServer server = new LoopbackServer(c => LoopbackServer.Reply(c, 200, MainFormTests.AppletPage)))
+            using (gate = new BehindTheGate())
             {
                 gate.Connect(server.Url);
                 Assert.True(Sandbox.PumpUntil(() => LoadState(gate) == MicroBrowser.MB_INITIALIZED_ALL_INITIALIZED));
@@ -26,10 +27,15 @@ namespace AutomationBrowser.Tests
                 Assert.True(Sandbox.PumpUntil(() => LoadState(gate) < MicroBrowser.MB_INITIALIZED_FIRST_REDRAW));
                 Assert.Equal(requests, server.Requests.Count);
 
+                Assert.True(Sandbox.PumpUntil(() => LoadState(gate) == MicroBrowser.MB_INITIALIZED_ALL_INITIALIZED));
                 gate.MicroBrowser.URL_jump(server.Url + "next");
                 Assert.True(Sandbox.PumpUntil(() => server.Requests.Any(r => r.RawUrl == "/next")));
                 Assert.Equal(server.Url + "next", gate.Get<TextBox>("txtUrl").Text);
+                // The running engine is stopped before it starts the new page.
+                Assert.True(Sandbox.PumpUntil(() => gate.MicroBrowser.sHref == server.Url + "next" && LoadState(gate) < MicroBrowser.MB_INITIALIZED_FIRST_REDRAW));
             }
+            // Closing the window stops the repaint timer with the engine.
+            Assert.False(Private.Get<Timer>(gate.MicroBrowser, "repaintTimer").Enabled);
         }
 
         [Fact]
