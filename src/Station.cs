@@ -193,7 +193,7 @@ namespace AutomationBrowser
                     sw.WriteLine("</stations>");
                 }
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 Console.WriteLine(e.Message);
                 return -1;
