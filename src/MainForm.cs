@@ -78,8 +78,8 @@ namespace AutomationBrowser
 
 		private string GetAppDataPath(string fileName)
 		{
-			string DocumentsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-			return Path.Combine(DocumentsPath, "ValtaVo\\AutomationBrowser", fileName);
+			string AppDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+			return Path.Combine(AppDataPath, "ValtaVo\\AutomationBrowser", fileName);
 		}
         
 		private void MainForm_Load(object sender, EventArgs e)
@@ -1032,9 +1032,9 @@ namespace AutomationBrowser
 				ListViewItem item = listView.SelectedItems.Count > 0 ? listView.SelectedItems[0] : null;
 				if (item != null && (item.Index > 0))
 				{
-					int delta = item.Index - 1;
+					int newIndex = item.Index - 1;
 					listView.Items.Remove(item);
-                    listView.Items.Insert(delta, item);
+                    listView.Items.Insert(newIndex, item);
 					Modified = true;
 				}
 			}
@@ -1053,9 +1053,9 @@ namespace AutomationBrowser
 				ListViewItem item = listView.SelectedItems.Count > 0 ? listView.SelectedItems[0] : null;
 				if (item != null && (item.Index >= 0) && (item.Index + 1 < listView.Items.Count))
 				{
-					int delta = item.Index + 1;
+					int newIndex = item.Index + 1;
 					listView.Items.Remove(item);
-                    listView.Items.Insert(delta, item);
+                    listView.Items.Insert(newIndex, item);
 					Modified = true;
 				}
 			}
