@@ -1503,7 +1503,7 @@ namespace AutomationBrowser
 			if (screenNr == 2 && !fullScreen2ToolStripMenuItem.Enabled) return;
 			if (screenNr == 3 && !fullScreen3ToolStripMenuItem.Enabled) return;
 			
-			long ms = DateTime.Now.Ticks / 10000L;
+			long ms = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 			if (LastScreenSelectTimeMS + 120 > ms) //avoid doubletouch
 				return;
 			LastScreenSelectTimeMS = ms;
